@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class PlatformManager : MonoBehaviour
+{
+  void Awake()
+  {
+  }
+}
