@@ -99,7 +99,7 @@ public class Shop : MonoBehaviour, IStoreListener
 
   static string GetDiscount(decimal discounted, decimal normal)
   {
-    return (normal == 0) || (normal < discounted) ? GetDiscount(0) : GetDiscount((1 - discounted / normal) * 100);
+    return (normal == 0) || (normal < discounted) ? GetDiscount(0m) : GetDiscount((1 - discounted / normal) * 100);
   }
 
 
