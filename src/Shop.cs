@@ -309,6 +309,7 @@ public class Shop : MonoBehaviour, IStoreListener
       builder.AddProduct(GetPid(ShopItem.PackAnime1), ProductType.NonConsumable, new IDs { { GetPidTos(ShopItem.PackAnime1), "TizenStore" } });
       builder.AddProduct(GetPid(ShopItem.PackHalloween1), ProductType.NonConsumable, new IDs { { GetPidTos(ShopItem.PackHalloween1), "TizenStore" } });
       builder.AddProduct(GetPid(ShopItem.PackHero1), ProductType.NonConsumable, new IDs { { GetPidTos(ShopItem.PackHero1), "TizenStore" } });
+      builder.AddProduct(GetPid(ShopItem.PackOriental1), ProductType.NonConsumable, new IDs { { GetPidTos(ShopItem.PackOriental1), "TizenStore" } });
       builder.AddProduct(GetPid(ShopItem.PackVillain1), ProductType.NonConsumable, new IDs { { GetPidTos(ShopItem.PackVillain1), "TizenStore" } });
       builder.AddProduct(GetPid(ShopItem.PackWinter1), ProductType.NonConsumable, new IDs { { GetPidTos(ShopItem.PackWinter1), "TizenStore" } });
       builder.AddProduct(GetPid(ShopItem.PackYummy1), ProductType.NonConsumable, new IDs { { GetPidTos(ShopItem.PackYummy1), "TizenStore" } });
