@@ -4,5 +4,6 @@ public class PlatformManager : MonoBehaviour
 {
   void Awake()
   {
+    Notify.Init();
   }
 }
