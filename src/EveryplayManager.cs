@@ -69,6 +69,7 @@ public class EveryplayManager : MonoBehaviour
 
   void CreateThumbnails()
   {
+    StartCoroutine(CaptureThumbnails());
   }
 
 
