@@ -21,9 +21,9 @@ namespace UnityEngine
 
   public static class Screen
   {
-    public static int width { get; set; } = 1080;
-    public static int height { get; set; } = 1920;
-    public static float dpi { get; set; } = 320;
+    public static int width => 1080;
+    public static int height => 1920;
+    public static float dpi => 320;
   }
 
   public static class Time
@@ -78,7 +78,7 @@ namespace UnityEngine
       Save();
     }
 
-    public static void Save()
+    static void Save()
     {
       Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
       File.WriteAllLines(FilePath, Values.Select(p => p.Key + "=" + p.Value));
@@ -135,7 +135,7 @@ namespace UnityEngine
   // The host's frame loop
   public static class Player
   {
-    public const float FrameTime = 1 / 60f;
+    const float FrameTime = 1 / 60f;
     internal static readonly List<(IEnumerator Routine, float WakeAt)> Routines = new List<(IEnumerator, float)>();
     static readonly Queue<Action> NextFrame = new Queue<Action>();
 

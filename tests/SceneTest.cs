@@ -9,9 +9,9 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Each test starts as the game does on a new device: the game's static state is cleared, PlayerPrefs
-// are empty, the stand-ins hold nothing, and the example builds the scene. The log and the events
-// that the scene raises are kept for the test to read.
+// Each test starts on a new device: PlayerPrefs are empty and the stand-ins hold nothing; Start
+// launches the game, with the scene that the example builds. The log and the events that the scene
+// raises are kept for the test to read.
 public abstract class SceneTest
 {
   protected readonly StringWriter Log = new StringWriter();
@@ -23,9 +23,6 @@ public abstract class SceneTest
     Console.SetError(Log);
     PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "playerprefs-tests.txt");
     PlayerPrefs.DeleteAll();
-    foreach (Type type in new[] { typeof(EventManager), typeof(Avatars) })
-      foreach (EventInfo e in type.GetEvents())
-        type.GetField(e.Name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
     Settings.Xiaomi = false;
     EveryplayManager.Record = false;
     Everyplay.StopRecording();
@@ -35,9 +32,13 @@ public abstract class SceneTest
   }
 
 
-  // A new launch of the game: the store is not up yet, and the scene starts on its first frame
+  // A new launch of the game: no handler on its events, the store not up yet, and the scene
+  // starting on its first frame
   protected void Start(RuntimePlatform platform = RuntimePlatform.LinuxPlayer)
   {
+    foreach (Type type in new[] { typeof(EventManager), typeof(Avatars) })
+      foreach (EventInfo e in type.GetEvents())
+        type.GetField(e.Name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
     foreach (string name in new[] { "StoreController", "StoreExtensions", "IsIapOwned" })
       typeof(Shop).GetField(name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
     Application.platform = platform;
