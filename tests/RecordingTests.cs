@@ -3,6 +3,14 @@ using Xunit;
 
 public class RecordingTests : SceneTest
 {
+  void PlayWithRecordOn()
+  {
+    Start();
+    EveryplayManager.Record = true;
+    EventManager.FirePlay();
+  }
+
+
   [Fact]
   public void PlayStartsRecordingOnlyWhenRecordIsOn()
   {
@@ -19,9 +27,7 @@ public class RecordingTests : SceneTest
   [Fact]
   public void KnockoutTakesFourThumbnailsHalfASecondApart()
   {
-    Start();
-    EveryplayManager.Record = true;
-    EventManager.FirePlay();
+    PlayWithRecordOn();
     int before = Everyplay.Thumbnails;
     EventManager.FireKnockout();
 
@@ -35,9 +41,7 @@ public class RecordingTests : SceneTest
   [Fact]
   public void GameOverStopsSharesAndEndsThumbnails()
   {
-    Start();
-    EveryplayManager.Record = true;
-    EventManager.FirePlay();
+    PlayWithRecordOn();
     int before = Everyplay.Thumbnails;
     EventManager.FireKnockout();
     EventManager.FireGameOver();
@@ -52,9 +56,7 @@ public class RecordingTests : SceneTest
   [Fact]
   public void CallsPassOnToTheSdk()
   {
-    Start();
-    EveryplayManager.Record = true;
-    EventManager.FirePlay();
+    PlayWithRecordOn();
     EveryplayManager.PauseRecording();
     Assert.True(EveryplayManager.IsPaused());
     EveryplayManager.ResumeRecording();
