@@ -143,7 +143,7 @@ namespace UnityEngine.Purchasing
     internal class Controller : IStoreController, IExtensionProvider, IAppleExtensions
     {
       internal readonly IStoreListener listener;
-      internal readonly List<Product> completed = new List<Product>();
+      internal readonly HashSet<Product> completed = new HashSet<Product>();
       internal int transactions;
       public ProductCollection products { get; } = new ProductCollection();
 
@@ -168,7 +168,7 @@ namespace UnityEngine.Purchasing
       {
         Player.Later(() =>
         {
-          foreach (Product product in completed.Where(p => p.definition.type == ProductType.NonConsumable).Distinct().ToList())
+          foreach (Product product in completed.Where(p => p.definition.type == ProductType.NonConsumable))
             listener.ProcessPurchase(new PurchaseEventArgs(product));
           callback(true);
         });
