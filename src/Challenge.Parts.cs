@@ -1,5 +1,5 @@
 // The parts of the challenge mode that Challenge.cs names
-public class CL // A challenge level
+public class ChallengeLevel
 {
 }
 

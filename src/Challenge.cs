@@ -3,9 +3,9 @@ using UnityEngine.SceneManagement;
 
 
 public static partial class Challenge {
-  public static CL[] Levels { get; private set; }
+  public static ChallengeLevel[] Levels { get; private set; }
   public static int LevelId { get; private set; }
-  private static CL Level => Levels[LevelId];
+  private static ChallengeLevel Level => Levels[LevelId];
   /// <summary>
   /// Completed means LevelId has run past the last level; Level must not be read then, since
   /// Levels[LevelId] would be out of range.
