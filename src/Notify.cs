@@ -42,10 +42,7 @@ public static class Notify
 
   public static bool IsRegistered()
   {
-    bool b;
-    b = true; // Android: If user had granted notification permission, this is now always true
-
-    return b;
+    return true; // Android: If user had granted notification permission, this is now always true
   }
 
 
